@@ -1,0 +1,15 @@
+using Android.App;
+using Android.Content;
+using Android.Runtime;
+using PlattformSpecific.Android.Widgets;
+
+namespace MFMobil.Droid.Widgets.Anruflisten {
+	[Service(
+		Permission = "android.permission.BIND_REMOTEVIEWS",
+		Exported = false)]
+	public class AnruflistenRemoteViewsService : UpdateBaseTextListeWidget_Service {
+		protected override WidgetListViewProvider CreateWidgetListViewProvider(Context context, int appWidgetId) {
+			return new AnruflistenWidgetListViewProvider(context, appWidgetId);
+		}
+	}
+}
