@@ -6,7 +6,6 @@ using MFMobil.InterneMail.Base;
 using System;
 using MFXGlobal.Base;
 using PlattformSpecific.Android.IPC;
-using PlattformSpecific.Android.MediaPicker;
 
 namespace MFMobil.Droid
 {

@@ -9,10 +9,7 @@ using Android.OS;
 using Android.Runtime;
 using Android.Widget;
 
-using Java.Util;
 
-using JavaUUID = Java.Util.UUID;
-using Android.Util;
 
 using PlattformSpecific.Android;
 using PlattformSpecific.Android.Jobs;
@@ -20,7 +17,6 @@ using PlattformSpecific.Android.Jobs;
 using MFMobil.Termine;
 using MFMobil.Termine.XMLElement;
 using MFMobil.Termine.Base;
-using MFMobil.Termine.UI;
 
 using PlattformSpecific.Android.Base;
 using PlattformSpecific.Android.NotificationImpl;

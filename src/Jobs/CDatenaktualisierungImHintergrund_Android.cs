@@ -1,22 +1,17 @@
 using MFXGlobal;
 using MFXGlobal.Base;
-using MFXGlobal.Data;
 using MFXGlobal.XMLHelper;
 using WebServerBase;
 using WebServerBase.Assistenten;
 using WebServerBase.Datenaktualisierung;
 using MFMobileBase;
-using MFMobileBase.BenutzerInfo;
-using MFMobileBase.Database;
 using MFMobileBase.Datenaktualisierung;
 using MFMobileBase.Datenstände;
 using PlattformSpecific.Android;
 using Android.Content;
 using Android.OS;
 using MFMobil.Base;
-using MFMobil.Dokument.Base;
 using MFXGlobal.DocView;
-using MFMobil.Ausleihe;
 using MFMobil.SpecialFeatures;
 
 using MFMobileBase.Android;

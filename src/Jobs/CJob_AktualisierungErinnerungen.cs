@@ -4,7 +4,6 @@ using Android.App;
 using Android.App.Job;
 using Android.Content;
 using Android.OS;
-using Android.Util;
 using MFXGlobal;
 
 namespace MFMobil.Droid.Jobs

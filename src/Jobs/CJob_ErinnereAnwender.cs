@@ -7,7 +7,6 @@ using Android.App;
 using Android.App.Job;
 using Android.Content;
 using Android.OS;
-using Android.Util;
 
 using MFMobil.Termine;
 using MFMobil.Termine.Base;

@@ -7,12 +7,8 @@ using Android.Net;
 using Android.OS;
 using Android.Runtime;
 using Android.Widget;
-using Java.Util;
-using JavaUUID = Java.Util.UUID;
-using Android.Util;
 using MFXGlobal;
 using MFXGlobal.Base;
-using MFXGlobal.Data;
 using MFXGlobal.XMLHelper;
 using WebServerBase;
 using WebServerBase.Assistenten;
@@ -22,13 +18,9 @@ using MFMobileBase.Android;
 using PlattformSpecific.Android;
 using PlattformSpecific.Android.Jobs;
 
-using MFMobileBase.BenutzerInfo;
 using MFMobileBase.Datenaktualisierung;
-using MFMobil.Dokument.Base;
-using MFMobil.Assistenten;
 
 using MFMobil.Base;
-using MFMobil.Ausleihe.Base;
 
 namespace MFMobil.Droid.Jobs
 {

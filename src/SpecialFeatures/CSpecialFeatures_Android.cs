@@ -10,7 +10,6 @@ using PlattformSpecific.Android;
 using PlattformSpecific.Android.Base;
 using PlattformSpecific.Android.NotificationImpl;
 using PlattformSpecific.Android.Widgets;
-using PlattformSpecific.Android.Widgets.PageWidgetSettings;
 
 using Widget = Android.Widget;
 using Content = Android.Content;
@@ -27,7 +26,6 @@ using MFMobil.InterneMail.Datenaktualisierung;
 using MFMobil.InterneMail.DocView;
 using MFMobil.Droid.Widgets.InterneMail;
 
-using MFMobil.MFSystemMessage.Datenaktualisierung;
 
 using MFMobil.Termine.Datenaktualisierung;
 using MFMobil.Droid.Widgets.Termin;
@@ -39,7 +37,7 @@ using MFMobil.Droid.Widgets.BstPlaner;
 namespace MFMobil.Droid.SpecialFeatures {
 	public class CSpecialFeatures_Android : MFMobileBase.Android.CSpecialFeatures_MFMobileBase_Android, ISpecialFeatures {
 		public bool CloseApp() {
-			App.Activity lastActivity = CGlobalContextVerwaltung_Android.GetLastActivity();
+			global::Android.App.Activity lastActivity = CGlobalContextVerwaltung_Android.GetLastActivity();
 			if (lastActivity != null) {
 				lastActivity.FinishAffinity();
 				return true;
