@@ -23,7 +23,9 @@ public class CDevice
 	public CDevice(string DeviceDir, string ServerDir, TextWriter Out)
 	{
 		Directory.CreateDirectory(DeviceDir);
+		// the app's files folder is Environment.SpecialFolder.Personal, which is $XDG_DOCUMENTS_DIR, else $HOME/Documents
 		Environment.SetEnvironmentVariable("HOME", Path.GetFullPath(DeviceDir));
+		Environment.SetEnvironmentVariable("XDG_DOCUMENTS_DIR", Path.GetFullPath(DeviceDir));
 		Environment.SetEnvironmentVariable(WebServerBase.CWebServer.SETTING, Path.GetFullPath(ServerDir));
 		m_Out = Out;
 	}
@@ -73,9 +75,16 @@ public class CDevice
 
 	void Start(string[] a)
 	{
-		Intent Intent = new Intent(a.Length > 1 && !a[1].Contains('=') ? a[1] : Intent.ActionMain);
-		foreach( string kv in a.Skip(1).Where(x => x.Contains('=')) )
-			Intent.PutExtra(kv.Substring(0, kv.IndexOf('=')), kv.Substring(kv.IndexOf('=') + 1));
+		bool HatAction = a.Length > 1 && !a[1].Contains('=');
+		Intent Intent = new Intent(HatAction ? a[1] : Intent.ActionMain);
+		string Key = null;
+		foreach( string w in a.Skip(HatAction ? 2 : 1) )
+		{
+			if( w.Contains('=') )
+				Intent.PutExtra(Key = w.Substring(0, w.IndexOf('=')), w.Substring(w.IndexOf('=') + 1));
+			else if( Key != null )
+				Intent.PutExtra(Key, Intent.GetStringExtra(Key) + " " + w);
+		}
 		m_Activity = Activity.Launch(typeof(MFMobil.Droid.MainActivity), Intent);
 	}
 
@@ -160,7 +169,15 @@ public class CDevice
 
 	static List<T> Find<T>() where T : Element
 	{
-		return CurrentPage()?.Descendants().OfType<T>().ToList() ?? new List<T>();
+		return Tree(CurrentPage()).OfType<T>().ToList();
+	}
+
+	/// <summary>The page's views in the order they are shown.</summary>
+	static IEnumerable<Element> Tree(Element e)
+	{
+		if( e == null )
+			return new Element[0];
+		return new[] { e }.Concat(((IElementController)e).LogicalChildren.SelectMany(Tree));
 	}
 
 	static IEnumerable<string> Screen()
@@ -169,7 +186,7 @@ public class CDevice
 		if( p == null )
 			return new string[0];
 		int Input = 0, Switches = 0;
-		return new[] { "== " + p.Title }.Concat(p.Descendants().Select(e => e switch
+		return new[] { "== " + p.Title }.Concat(Tree(p).Select(e => e switch
 		{
 			Label l => l.FormattedText?.ToString() ?? l.Text,
 			Button b => "[" + b.Text + "]",

@@ -91,8 +91,12 @@ namespace Xamarin.Forms.Platform.Android
 			application.SendStart();
 		}
 
+		static Page m_Shown;
+
 		static void Show(Page page)
 		{
+			m_Shown?.SendDisappearing();
+			m_Shown = page;
 			page.IsPlatformEnabled = true;
 			page.SendAppearing();
 		}
