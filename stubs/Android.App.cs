@@ -20,7 +20,7 @@ namespace Android.App
 
 		public static IEnumerable<Type> AppTypes()
 		{
-			return AppDomain.CurrentDomain.GetAssemblies().Where(a => a.GetName().Name == "MFMobil.Droid").SelectMany(a => a.GetTypes());
+			return System.Reflection.Assembly.Load("MFMobil.Droid").GetTypes();
 		}
 
 		public static Type FindActivity(string action)
