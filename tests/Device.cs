@@ -22,6 +22,26 @@ public sealed class Device
 		return this;
 	}
 
+	public Device Doc(string Name, string Content)
+	{
+		File.WriteAllText(Path.Combine(m_DeviceDir, Name), Content);
+		return this;
+	}
+
+	public string Read(string Dir, string Name) { return File.ReadAllText(Path.Combine(Dir, Name)); }
+
+	/// <summary>Appointments as the Termine document holds them: (GUID, minutes from now, lead, extra elements).</summary>
+	public static string Termine(params (string Guid, int InMinuten, int Vorlauf, string Mehr)[] Termine)
+	{
+		string Xml = "";
+		foreach( var t in Termine )
+		{
+			DateTime d = DateTime.Now.AddMinutes(t.InMinuten);
+			Xml += $"<Item><GUID>{t.Guid}</GUID><Datum>{d:dd.MM.yyyy}</Datum><Zeit>{d:HH:mm}</Zeit><Anlass>Termin {t.Guid}</Anlass><ErinnerungMinuten>{t.Vorlauf}</ErinnerungMinuten>{t.Mehr}</Item>";
+		}
+		return "<Dokument><Termine>" + Xml + "</Termine></Dokument>";
+	}
+
 	public Device Rechte(params string[] Module) { return Server("Zugangsrechte.txt", string.Join("\n", Module)); }
 
 	public string Run(params string[] Commands)
