@@ -189,10 +189,10 @@ namespace Android.Content
 	{
 		public abstract bool OnCreate();
 		public abstract Android.Database.ICursor Query(Uri uri, string[] projection, string selection, string[] selectionArgs, string sortOrder);
-		public abstract string GetType(Uri uri);
-		public abstract Uri Insert(Uri uri, ContentValues values);
-		public abstract int Delete(Uri uri, string selection, string[] selectionArgs);
-		public abstract int Update(Uri uri, ContentValues values, string selection, string[] selectionArgs);
+		public virtual string GetType(Uri uri) { return null; }
+		public virtual Uri Insert(Uri uri, ContentValues values) { return null; }
+		public virtual int Delete(Uri uri, string selection, string[] selectionArgs) { return 0; }
+		public virtual int Update(Uri uri, ContentValues values, string selection, string[] selectionArgs) { return 0; }
 		public virtual Android.OS.ParcelFileDescriptor OpenFile(Uri uri, string mode) { throw new FileNotFoundException(uri.ToString()); }
 	}
 

@@ -79,10 +79,6 @@ namespace Android.Provider
 		{
 			return new Android.OS.ParcelFileDescriptor(m_Files.TryGetValue(uri.LastPathSegment, out string p) ? p : uri.LastPathSegment);
 		}
-		public override string GetType(Uri uri) { return null; }
-		public override Uri Insert(Uri uri, ContentValues values) { return null; }
-		public override int Delete(Uri uri, string selection, string[] selectionArgs) { return 0; }
-		public override int Update(Uri uri, ContentValues values, string selection, string[] selectionArgs) { return 0; }
 	}
 
 	/// <summary>The device's calendars, events and reminders, as the host adds them; reading needs READ_CALENDAR.</summary>
@@ -106,10 +102,6 @@ namespace Android.Provider
 		{
 			public override bool OnCreate() { return true; }
 			public override ICursor Query(Uri uri, string[] projection, string selection, string[] selectionArgs, string sortOrder) { return Rows(m_Calendars, projection); }
-			public override string GetType(Uri uri) { return null; }
-			public override Uri Insert(Uri uri, ContentValues values) { return null; }
-			public override int Delete(Uri uri, string selection, string[] selectionArgs) { return 0; }
-			public override int Update(Uri uri, ContentValues values, string selection, string[] selectionArgs) { return 0; }
 		}
 
 		public static class Calendars

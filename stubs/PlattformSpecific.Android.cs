@@ -79,10 +79,6 @@ namespace PlattformSpecific.Android
 				throw new FileNotFoundException(uri.ToString());
 			return new ParcelFileDescriptor(Pfad);
 		}
-		public override string GetType(Uri uri) { return "application/octet-stream"; }
-		public override Uri Insert(Uri uri, ContentValues values) { return null; }
-		public override int Delete(Uri uri, string selection, string[] selectionArgs) { return 0; }
-		public override int Update(Uri uri, ContentValues values, string selection, string[] selectionArgs) { return 0; }
 	}
 
 	public class AndroidMainActivity : Xamarin.Forms.Platform.Android.FormsAppCompatActivity
