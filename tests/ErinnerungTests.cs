@@ -5,6 +5,7 @@ public class ErinnerungTests
 	[Fact]
 	public void ReminderUpdate_NotifiesDueOnes_AndSchedulesJob3ForTheEarliestFuture()
 	{
+		string Um = System.DateTime.Now.AddMinutes(90).ToString("HH:mm");
 		Device d = new Device().Rechte("Termine").Doc("Termine.xml", Device.Termine(
 			("due", 10, 15, "<Beteiligte>Meier</Beteiligte>"), ("jahr", 10, 15, "<Jahrestag>True</Jahrestag>"),
 			("spaet", 180, 30, ""), ("frueh", 120, 30, ""), ("aus", 10, 15, "<ErinnerungAus>True</ErinnerungAus>"),
@@ -14,7 +15,7 @@ public class ErinnerungTests
 		Assert.Matches("NOTIFICATION 102: MF Jahrestag: .* Termin jahr \\(silent\\)\n", Out);
 		Assert.DoesNotContain("NOTIFICATION 103", Out);
 		Assert.Matches("JOB 3: ErinnereAnwenderService once in 5[34]\\d\\d s, persisted", Out);
-		Assert.Contains("um " + System.DateTime.Now.AddMinutes(90).ToString("HH:mm") + "\n", Out);
+		Assert.Contains("um " + Um + "\n", Out);
 		Assert.Matches("Erinnerung ausgeschaltet: .* Termin due", Out);
 	}
 
