@@ -18,7 +18,6 @@ public class CDevice
 {
 	readonly Dictionary<string, List<string>> m_Shown = new Dictionary<string, List<string>>();
 	readonly TextWriter m_Out;
-	Activity m_Activity;
 
 	public CDevice(string DeviceDir, string ServerDir, TextWriter Out)
 	{
@@ -85,7 +84,7 @@ public class CDevice
 			else if( Key != null )
 				Intent.PutExtra(Key, Intent.GetStringExtra(Key) + " " + w);
 		}
-		m_Activity = Activity.Launch(typeof(MFMobil.Droid.MainActivity), Intent);
+		Activity.Launch(typeof(MFMobil.Droid.MainActivity), Intent);
 	}
 
 	void Share(string Mime, string[] Items)
@@ -98,7 +97,6 @@ public class CDevice
 		else
 			Intent.PutParcelableArrayListExtra(Intent.ExtraStream, Items.Select(i => (Java.Lang.Object)DocumentsProvider.Add(i)).ToList());
 		Android.App.Application.Context.StartActivity(Intent);
-		m_Activity = Android.App.Application.m_CurrentActivity;
 	}
 
 	void Event(string[] a, string Titel)
@@ -125,7 +123,6 @@ public class CDevice
 			PrintChanges();
 			RemoteViews Views = Widgets.m_Views[Widgets.GetAppWidgetIds(Name)[0]];
 			Views.m_Template.Send(WidgetRows(Views)[Row - 1].m_FillIn);
-			m_Activity = Android.App.Application.m_CurrentActivity;
 		}
 	}
 
@@ -204,7 +201,7 @@ public class CDevice
 			{ "alerts", FormsActivity.m_Alerts.Select(x => "ALERT " + x).ToList() },
 			{ "links", FormsActivity.m_OpenedLinks.Select(x => "LINK " + x).ToList() },
 			{ "apps", Android.App.Application.m_StartedApps.Select(x => "APP started " + x).ToList() },
-			{ "activity", new List<string> { m_Activity?.IsFinishing == true ? "ACTIVITY finished" : "" } },
+			{ "activity", new List<string> { Android.App.Application.m_CurrentActivity?.IsFinishing == true ? "ACTIVITY finished" : "" } },
 			{ "notifications", Notifications.m_Shown.Select(n => string.Format("NOTIFICATION {0}: {1}: {2}{3}{4}{5}", n.Key, n.Value.m_Title, n.Value.m_Text,
 				n.Value.m_Defaults != 0 ? " (sound, vibration, light)" : " (silent)", n.Value.m_ContentIntent != null ? " [tap]" : "", n.Value.m_DeleteIntent != null ? " [swipe]" : "")).ToList() },
 			{ "jobs", Jobs.AllPendingJobs.Select(j => string.Format("JOB {0}: {1}{2}{3}", j.Id, j.Service.m_Class.m_Type.Name,
