@@ -197,9 +197,9 @@ namespace PlattformSpecific.Android.Widgets
 	{
 		public abstract bool GehoertZu(Intent intent);
 
+		/// <summary>Shows the document's view, which opens the document when it appears.</summary>
 		protected void StarteSimpleOnlyDataDocument(PageBaseWithProgress pg, CDocument Doc)
 		{
-			Doc.OnOpenDocument().Wait();
 			pg.StartNewPage(Doc.CreateView(), false);
 		}
 	}
