@@ -29,9 +29,9 @@ namespace Android.Net
 {
 	public class Uri : Java.Lang.Object
 	{
-		string m_Text;
+		string m_Text { get { return (string)m_Value; } }
 
-		public static Uri Parse(string text) { return new Uri { m_Text = text, m_Value = text }; }
+		public static Uri Parse(string text) { return new Uri { m_Value = text }; }
 		public string Scheme { get { int i = m_Text.IndexOf(':'); return i < 0 ? null : m_Text.Substring(0, i); } }
 		string Rest { get { int i = m_Text.IndexOf("://"); return i < 0 ? m_Text : m_Text.Substring(i + 3); } }
 		public string Authority { get { string r = Rest; int i = r.IndexOf('/'); return i < 0 ? r : r.Substring(0, i); } }
