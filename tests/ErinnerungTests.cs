@@ -20,12 +20,12 @@ public class ErinnerungTests
 	}
 
 	[Fact]
-	public void ReminderJob_ShowsThePendingOnesOnce_EmptiesTheList_AndRebuilds()
+	public void ReminderJob_ShowsTheOneItIsScheduledFor_Once_AndRebuilds()
 	{
 		Device d = new Device().Rechte("Termine").Doc("Termine.xml", Device.Termine(("a", 120, 30, ""), ("b", 20, 15, "")));
 		string Out = d.Run("start", "run 2", "run 3", "run 3");
-		Assert.Matches("> run 3\nNOTIFICATION 101: MF Termin: .* Termin a .*\nNOTIFICATION 102: MF Termin: .* Termin b", Out);
-		Assert.DoesNotContain("NOTIFICATION 103", Out);
+		Assert.Matches("> run 3\nNOTIFICATION 101: MF Termin: .* Termin b", Out);
+		Assert.DoesNotContain("NOTIFICATION 102", Out);
 		Assert.Contains("<Erinnerungen>", d.Read(d.m_DeviceDir, "AusstehendeErinnerungen.xml"));
 		Assert.Contains("JOB 3", Out);
 	}

@@ -5,14 +5,13 @@ public class TermineTests
 	const string TERMINNOTIZ = "start de.belnera.MFMobil.DoActionMFMobil Befehl=Terminnotiz Hinweistext=Kunde anrufen";
 
 	[Fact]
-	public void Terminnotiz_WithRight_OpensNewMemo_AndSavingListsIt()
+	public void Terminnotiz_WithRight_OpensNewMemo_AndSavingListsIt_AlsoAfterTheDataUpdate()
 	{
-		Device d = new Device().Rechte("Termine");
-		string Out = d.Run(TERMINNOTIZ, "enter 1 24.12.2030", "enter 2 09:30", "press Speichern");
+		Device d = new Device().Rechte("Termine").Server("Termine.xml", Device.Termine(("s", 60, -1, "")));
+		string Out = d.Run(TERMINNOTIZ, "enter 1 24.12.2030", "enter 2 09:30", "press Speichern", "run 1", "start", "press Termine");
 		Assert.Contains("== Neuer Termin", Out);
 		Assert.Contains("<3: Kunde anrufen>", Out);
-		Assert.Contains("== Termine", Out);
-		Assert.Contains("24.12.2030 09:30 Notiz: Kunde anrufen", Out);
+		Assert.Matches("== Termine(.|\n)*24.12.2030 09:30 Notiz: Kunde anrufen(.|\n)*> press Termine\n(.|\n)*Termin s\n(.|\n)*24.12.2030 09:30 Notiz: Kunde anrufen", Out);
 		Assert.Contains("<Kategorie>1</Kategorie>", d.Read(d.m_DeviceDir, "Termine.xml"));
 	}
 

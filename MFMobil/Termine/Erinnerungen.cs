@@ -69,7 +69,7 @@ namespace MFMobil.Termine.Base
 	public static class CErinnerungsAktualisierung
 	{
 		/// <summary>The reminder time is the start less the lead. Due: it has come and the appointment has not begun;
-		/// future: it is still ahead, and Best is the earliest of them. Switched-off reminders are left out.</summary>
+		/// future: the earliest still ahead (Best), the ones the reminder job is scheduled for. Switched-off reminders are left out.</summary>
 		public static void BuildErinnerungen(CErinnerungsItemArray Faellig, CErinnerungsItemArray InZukunft, out DateTime? Best, T_BuildErinnerungen_Art Art)
 		{
 			List<CErinnerungsItem> Alle = new List<CErinnerungsItem>();
@@ -96,9 +96,13 @@ namespace MFMobil.Termine.Base
 					Faellig.GetList().Add(e);
 				else if( Zeit > Now )
 				{
-					InZukunft.GetList().Add(e);
 					if( Best == null || Zeit < Best.Value )
+					{
+						InZukunft.GetList().Clear();
 						Best = Zeit;
+					}
+					if( Zeit == Best.Value )
+						InZukunft.GetList().Add(e);
 				}
 			}
 		}

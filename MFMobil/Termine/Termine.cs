@@ -71,6 +71,7 @@ namespace MFMobil.Termine.XMLElement
 		public XmlElementDataValueInteger m_XmlErinnerungMinuten = new XmlElementDataValueInteger("ErinnerungMinuten", KEINE_ERINNERUNG);
 		public XmlElementDataValueBool m_XmlIstJahrestag = new XmlElementDataValueBool("Jahrestag");
 		public XmlElementDataValueBool m_XmlErinnerungAus = new XmlElementDataValueBool("ErinnerungAus");
+		public XmlElementDataValueBool m_XmlAufGeraetErstellt = new XmlElementDataValueBool("AufGeraetErstellt");
 
 		protected override void UpdateComponentsForLoadOrSave(bool bSave, int Version)
 		{
@@ -83,6 +84,7 @@ namespace MFMobil.Termine.XMLElement
 			AddXmlElement(m_XmlErinnerungMinuten);
 			AddXmlElement(m_XmlIstJahrestag);
 			AddXmlElement(m_XmlErinnerungAus);
+			AddXmlElement(m_XmlAufGeraetErstellt);
 		}
 
 		public T_Datum GetDatum() { return T_Datum.Parse(m_XmlDatum.Value); }
@@ -225,6 +227,7 @@ namespace MFMobil.Termine.DocView
 				InitalItem.m_XmlDatum.Value = T_Datum.Parse(Datum.Text).ToString();
 				InitalItem.m_XmlZeit.Value = T_Zeit.Parse(Zeit.Text).ToString();
 				InitalItem.m_XmlAnlass.Value = Anlass.Text;
+				InitalItem.m_XmlAufGeraetErstellt.Value = true;
 				m_Doc.m_Termine.GetList().Add(InitalItem);
 				await m_Doc.OnSaveDocument();
 				await Navigation.PopAsync();
@@ -243,12 +246,14 @@ namespace MFMobil.Termine.Datenaktualisierung
 		protected override CTerminDoc CreateDoc() { return new CTerminDoc(); }
 		protected override CDatenstandInfo GetDatenstand() { return CInfoUeberDatenstand.Current.m_PropTermin; }
 
-		/// <summary>Reminders switched off on the device stay off.</summary>
+		/// <summary>Reminders switched off on the device stay off; appointments made on the device that the server lacks stay.</summary>
 		protected override void Uebernehme(CTerminDoc Alt, CTerminDoc Neu)
 		{
 			HashSet<string> Aus = new HashSet<string>(Alt.m_Termine.GetList().Where(t => t.m_XmlErinnerungAus.Value).Select(t => t.m_XmlGUID.Value));
+			HashSet<string> Server = new HashSet<string>(Neu.m_Termine.GetList().Select(t => t.m_XmlGUID.Value));
 			foreach( XmlElementTermin t in Neu.m_Termine.GetList() )
 				t.m_XmlErinnerungAus.Value |= Aus.Contains(t.m_XmlGUID.Value);
+			Neu.m_Termine.GetList().AddRange(Alt.m_Termine.GetList().Where(t => t.m_XmlAufGeraetErstellt.Value && !Server.Contains(t.m_XmlGUID.Value)));
 		}
 	}
 }
