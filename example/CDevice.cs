@@ -121,17 +121,9 @@ public class CDevice
 		if( Row > 0 )
 		{
 			PrintChanges();
-			RemoteViews Views = Widgets.m_Views[Widgets.GetAppWidgetIds(Name)[0]];
-			Views.m_Template.Send(WidgetRows(Views)[Row - 1].m_FillIn);
+			int Id = Widgets.GetAppWidgetIds(Name)[0];
+			Widgets.m_Views[Id].m_Template.Send(Widgets.m_Rows[Id][Row - 1].m_FillIn);
 		}
-	}
-
-	static List<RemoteViews> WidgetRows(RemoteViews Views)
-	{
-		RemoteViewsService Service = (RemoteViewsService)Activator.CreateInstance(Views.m_RemoteAdapter.Component.m_Class.m_Type);
-		RemoteViewsService.IRemoteViewsFactory Factory = Service.OnGetViewFactory(Views.m_RemoteAdapter);
-		Factory.OnDataSetChanged();
-		return Enumerable.Range(0, Factory.Count).Select(Factory.GetViewAt).ToList();
 	}
 
 	void Query(string Authority, string Selection)
@@ -208,7 +200,7 @@ public class CDevice
 				j.IsPeriodic ? " periodic every " + j.IntervalMillis / 60000 + " min" : " once in " + j.MinLatencyMillis / 1000 + " s", j.IsPersisted ? ", persisted" : "")).ToList() },
 		};
 		foreach( KeyValuePair<int, RemoteViews> w in Widgets.m_Views )
-			s["widget " + w.Key] = w.Value.m_Texts.Values.Select(t => "WIDGET " + t).Concat(WidgetRows(w.Value).Select((r, i) => "  " + (i + 1) + ": " + string.Join(" ", r.m_Texts.Values))).ToList();
+			s["widget " + w.Key] = w.Value.m_Texts.Values.Select(t => "WIDGET " + t).Concat(Widgets.m_Rows[w.Key].Select((r, i) => "  " + (i + 1) + ": " + string.Join(" ", r.m_Texts.Values))).ToList();
 		return s;
 	}
 
@@ -221,6 +213,8 @@ public class CDevice
 			bool Whole = Part.Key == "screen" || Part.Key.StartsWith("widget");
 			if( Whole && (Before == null || !Before.SequenceEqual(Part.Value)) )
 				Part.Value.ForEach(m_Out.WriteLine);
+			else if( Part.Key is "alerts" or "links" or "apps" )
+				Part.Value.Skip(Before?.Count ?? 0).ToList().ForEach(m_Out.WriteLine);
 			else if( !Whole )
 				Part.Value.Where(l => l != "" && (Before == null || !Before.Contains(l))).ToList().ForEach(m_Out.WriteLine);
 			m_Shown[Part.Key] = Part.Value;

@@ -1,5 +1,5 @@
 // Stand-in for the Android host's app widgets (Android.Appwidget, Android.Widget): placed widget ids per provider,
-// the RemoteViews each got, and the remote views service that serves a list widget's rows.
+// the RemoteViews each got, the rows loaded from a list widget's remote views service.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -36,8 +36,25 @@ namespace Android.Appwidget
 			return m_Placed.TryGetValue(provider.ClassName, out List<int> ids) ? ids.ToArray() : new int[0];
 		}
 
-		public void UpdateAppWidget(int appWidgetId, Android.Widget.RemoteViews views) { m_Views[appWidgetId] = views; }
-		public void NotifyAppWidgetViewDataChanged(int[] appWidgetIds, int viewId) { }
+		public readonly Dictionary<int, List<Android.Widget.RemoteViews>> m_Rows = new Dictionary<int, List<Android.Widget.RemoteViews>>();
+
+		public void UpdateAppWidget(int appWidgetId, Android.Widget.RemoteViews views)
+		{
+			m_Views[appWidgetId] = views;
+			NotifyAppWidgetViewDataChanged(new[] { appWidgetId }, 0);
+		}
+
+		/// <summary>The host loads a list widget's rows from its remote adapter's factory and keeps them.</summary>
+		public void NotifyAppWidgetViewDataChanged(int[] appWidgetIds, int viewId)
+		{
+			foreach( int id in appWidgetIds.Where(i => m_Views[i].m_RemoteAdapter != null) )
+			{
+				Intent Adapter = m_Views[id].m_RemoteAdapter;
+				Android.Widget.RemoteViewsService.IRemoteViewsFactory Factory = ((Android.Widget.RemoteViewsService)Activator.CreateInstance(Adapter.Component.m_Class.m_Type)).OnGetViewFactory(Adapter);
+				Factory.OnDataSetChanged();
+				m_Rows[id] = Enumerable.Range(0, Factory.Count).Select(Factory.GetViewAt).ToList();
+			}
+		}
 	}
 }
 

@@ -53,7 +53,6 @@ namespace WebServerBase.Zugriffsrechte
 		public CZugangsInformation ZugangsInformation_InterneMail = new CZugangsInformation();
 		public CZugangsInformation ZugangsInformation_Anrufmonitor = new CZugangsInformation();
 		public CZugangsInformation ZugangsInformation_BstPlaner = new CZugangsInformation();
-		public CZugangsInformation ZugangsInformation_Kunden = new CZugangsInformation();
 
 		public static CZugangsrecht Current
 		{
@@ -73,7 +72,6 @@ namespace WebServerBase.Zugriffsrechte
 				Recht.ZugangsInformation_InterneMail.m_MainZugang = Module.Contains("InterneMail");
 				Recht.ZugangsInformation_Anrufmonitor.m_MainZugang = Module.Contains("Anrufmonitor");
 				Recht.ZugangsInformation_BstPlaner.m_MainZugang = Module.Contains("BstPlaner");
-				Recht.ZugangsInformation_Kunden.m_MainZugang = Module.Contains("Kunden");
 				return Recht;
 			}
 		}
