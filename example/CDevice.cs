@@ -105,7 +105,7 @@ public class CDevice
 		long Ms(string s) { DateTime d = DateTime.Parse(s, System.Globalization.CultureInfo.InvariantCulture); return new DateTimeOffset(AllDay ? DateTime.SpecifyKind(d, DateTimeKind.Utc) : d.ToUniversalTime()).ToUnixTimeMilliseconds(); }
 		CalendarContract.m_Events.Add(new Dictionary<string, Java.Lang.Object>
 		{
-			{ "_id", long.Parse(a[1]) }, { "calendar_id", long.Parse(a[2]) }, { "begin", Ms(a[3]) }, { "end", Ms(a[4]) }, { "allDay", AllDay ? 1L : 0L }, { "title", Titel },
+			{ "_id", (long)CalendarContract.m_Events.Count + 1 }, { "event_id", long.Parse(a[1]) }, { "calendar_id", long.Parse(a[2]) }, { "begin", Ms(a[3]) }, { "end", Ms(a[4]) }, { "allDay", AllDay ? 1L : 0L }, { "title", Titel },
 		});
 	}
 
@@ -133,6 +133,7 @@ public class CDevice
 		m_Out.WriteLine("rows: " + (c?.Count ?? 0));
 		while( c != null && c.MoveToNext() )
 			m_Out.WriteLine(string.Join("; ", new[] { "_display_name", "_size", "_kndnamen", "_error" }.Where(n => c.GetColumnIndex(n) >= 0).Select(n => n + "=" + c.GetString(c.GetColumnIndex(n)))));
+		c?.Close();
 		try
 		{
 			using( StreamReader r = new StreamReader(Android.App.Application.Context.ContentResolver.OpenInputStream(Uri)) )
@@ -193,6 +194,7 @@ public class CDevice
 			{ "alerts", FormsActivity.m_Alerts.Select(x => "ALERT " + x).ToList() },
 			{ "links", FormsActivity.m_OpenedLinks.Select(x => "LINK " + x).ToList() },
 			{ "apps", Android.App.Application.m_StartedApps.Select(x => "APP started " + x).ToList() },
+			{ "cursors", new List<string> { Android.Database.MatrixCursor.m_Open > 0 ? "CURSORS not closed: " + Android.Database.MatrixCursor.m_Open : "" } },
 			{ "activity", new List<string> { Android.App.Application.m_CurrentActivity?.IsFinishing == true ? "ACTIVITY finished" : "" } },
 			{ "notifications", Notifications.m_Shown.Select(n => string.Format("NOTIFICATION {0}: {1}: {2}{3}{4}{5}", n.Key, n.Value.m_Title, n.Value.m_Text,
 				n.Value.m_Defaults != 0 ? " (sound, vibration, light)" : " (silent)", n.Value.m_ContentIntent != null ? " [tap]" : "", n.Value.m_DeleteIntent != null ? " [swipe]" : "")).ToList() },

@@ -131,7 +131,7 @@ namespace MFMobil.Droid
 			if( FileUri == null )
 				return;
 
-			Stream iStream = context.ContentResolver.OpenInputStream(FileUri);
+			using Stream iStream = context.ContentResolver.OpenInputStream(FileUri);
 			MemoryStream oStream = new MemoryStream();
 			iStream.CopyTo(oStream);
 			string DisplayName = getFileName(FileUri);

@@ -100,16 +100,33 @@ namespace Android.App
 		public string Resource { get; set; }
 	}
 
+	[AttributeUsage(AttributeTargets.Assembly, AllowMultiple = true)]
+	public class PermissionAttribute : Attribute
+	{
+		public string Name { get; set; }
+		public Android.Content.PM.Protection ProtectionLevel { get; set; }
+	}
+
 	[Flags]
 	public enum PendingIntentFlags { Mutable = 0x2000000, Immutable = 0x4000000, UpdateCurrent = 0x8000000, OneShot = 0x40000000 }
 
 	public class PendingIntent : Java.Lang.Object
 	{
+		static readonly List<PendingIntent> m_Live = new List<PendingIntent>();
 		public Intent m_Intent;
+		int m_RequestCode;
 
+		/// <summary>An intent with the request code, action, data and component of a live one gets that one back, with
+		/// its first extras unless UpdateCurrent replaces them.</summary>
 		public static PendingIntent GetActivity(Context context, int requestCode, Intent intent, PendingIntentFlags flags)
 		{
-			return new PendingIntent { m_Intent = intent };
+			PendingIntent p = m_Live.FirstOrDefault(x => x.m_RequestCode == requestCode && x.m_Intent.Action == intent.Action
+				&& Equals(x.m_Intent.Data?.m_Value, intent.Data?.m_Value) && Equals(x.m_Intent.Component?.m_Value, intent.Component?.m_Value));
+			if( p == null )
+				m_Live.Add(p = new PendingIntent { m_RequestCode = requestCode, m_Intent = intent });
+			else if( flags.HasFlag(PendingIntentFlags.UpdateCurrent) )
+				p.m_Intent = intent;
+			return p;
 		}
 
 		/// <summary>Starts the activity, with the extras of a fill-in intent merged in.</summary>

@@ -55,13 +55,16 @@ namespace Android.Database
 		void Close();
 	}
 
+	/// <summary>Counts the cursors not yet closed, as Android warns of them.</summary>
 	public class MatrixCursor : ICursor
 	{
+		public static int m_Open;
 		readonly string[] m_Columns;
 		readonly List<Java.Lang.Object[]> m_Rows = new List<Java.Lang.Object[]>();
 		int m_Pos = -1;
+		bool m_Closed;
 
-		public MatrixCursor(string[] columnNames, int initialCapacity = 0) { m_Columns = columnNames; }
+		public MatrixCursor(string[] columnNames, int initialCapacity = 0) { m_Columns = columnNames; m_Open++; }
 		public void AddRow(Java.Lang.Object[] columnValues) { m_Rows.Add(columnValues); }
 		public int Count { get { return m_Rows.Count; } }
 		public bool MoveToFirst() { m_Pos = 0; return m_Rows.Count > 0; }
@@ -70,7 +73,7 @@ namespace Android.Database
 		public string GetString(int column) { return m_Rows[m_Pos][column]?.m_Value?.ToString(); }
 		public int GetInt(int column) { return (int)GetLong(column); }
 		public long GetLong(int column) { return Convert.ToInt64(m_Rows[m_Pos][column]?.m_Value ?? 0L); }
-		public void Close() { }
+		public void Close() { if( !m_Closed ) m_Open--; m_Closed = true; }
 	}
 }
 
@@ -80,6 +83,8 @@ namespace Android.Content.PM
 	public enum ConfigChanges { Orientation = 128, ScreenSize = 1024 }
 
 	public enum Permission { Granted = 0, Denied = -1 }
+
+	public enum Protection { Signature = 2 }
 }
 
 namespace Android.Content
@@ -220,9 +225,14 @@ namespace Android.Content
 			return p;
 		}
 
+		/// <summary>A provider's read permission must have been granted.</summary>
 		public Android.Database.ICursor Query(Uri uri, string[] projection, string selection, string[] selectionArgs, string sortOrder)
 		{
-			return FindProvider(uri.Authority)?.Query(uri, projection, selection, selectionArgs, sortOrder);
+			ContentProvider p = FindProvider(uri.Authority);
+			string Permission = ((ContentProviderAttribute)p?.GetType().GetCustomAttributes(typeof(ContentProviderAttribute), false).FirstOrDefault())?.ReadPermission;
+			if( Permission != null && !Android.App.Application.m_GrantedPermissions.Contains(Permission) )
+				throw new UnauthorizedAccessException("Permission Denial: requires " + Permission);
+			return p?.Query(uri, projection, selection, selectionArgs, sortOrder);
 		}
 
 		public Stream OpenInputStream(Uri uri)
@@ -240,6 +250,7 @@ namespace Android.Content
 		public readonly string[] m_Authorities;
 		public ContentProviderAttribute(string[] authorities) { m_Authorities = authorities; }
 		public bool Exported { get; set; }
+		public string ReadPermission { get; set; }
 	}
 
 	[AttributeUsage(AttributeTargets.Class)]

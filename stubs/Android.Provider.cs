@@ -133,6 +133,7 @@ namespace Android.Provider
 		{
 			public const string Begin = "begin";
 			public const string End = "end";
+			public const string EventId = "event_id";
 
 			/// <summary>The event instances that overlap the range, in milliseconds since the epoch.</summary>
 			public static ICursor Query(ContentResolver cr, string[] projection, long begin, long end)

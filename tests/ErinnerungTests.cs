@@ -7,16 +7,17 @@ public class ErinnerungTests
 	{
 		string Um = System.DateTime.Now.AddMinutes(90).ToString("HH:mm");
 		Device d = new Device().Rechte("Termine").Doc("Termine.xml", Device.Termine(
-			("due", 10, 15, "<Beteiligte>Meier</Beteiligte>"), ("jahr", 10, 15, "<Jahrestag>True</Jahrestag>"),
+			("due", 10, 15, "<Beteiligte>Meier</Beteiligte>"), ("jahr", 10, 15, "<Jahrestag>True</Jahrestag>"), ("zwei", 11, 15, ""),
 			("spaet", 180, 30, ""), ("frueh", 120, 30, ""), ("aus", 10, 15, "<ErinnerungAus>True</ErinnerungAus>"),
 			("begonnen", -5, 15, ""), ("ohne", 10, -1, "")));
-		string Out = d.Run("start", "run 2", "tap 101", "screen");
+		string Out = d.Run("start", "run 2", "tap 103", "screen");
 		Assert.Matches("NOTIFICATION 101: MF Termin: .* Termin due mit Meier \\(sound, vibration, light\\) \\[tap\\] \\[swipe\\]", Out);
 		Assert.Matches("NOTIFICATION 102: MF Jahrestag: .* Termin jahr \\(silent\\)\n", Out);
-		Assert.DoesNotContain("NOTIFICATION 103", Out);
+		Assert.Matches("NOTIFICATION 103: MF Termin: .* Termin zwei", Out);
+		Assert.DoesNotContain("NOTIFICATION 104", Out);
 		Assert.Matches("JOB 3: ErinnereAnwenderService once in 5[34]\\d\\d s, persisted", Out);
 		Assert.Contains("um " + Um + "\n", Out);
-		Assert.Matches("Erinnerung ausgeschaltet: .* Termin due", Out);
+		Assert.Matches("Erinnerung ausgeschaltet: .* Termin zwei", Out);
 	}
 
 	[Fact]

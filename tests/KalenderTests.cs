@@ -18,6 +18,7 @@ public class KalenderTests
 		Assert.Contains($"{Datum} 00:00 - {Datum} 23:59 Urlaub\n{Datum} 10:00 - {Datum} 11:00 Zahnarzt\n", Out);
 		Assert.DoesNotContain(":00 Meeting", Out);
 		Assert.Contains($"Erinnerung um {Morgen:dd.MM.yy} 09:45: {Datum} 10:00 Zahnarzt", Out);
+		Assert.DoesNotContain("CURSORS", Out);
 	}
 
 	[Fact]

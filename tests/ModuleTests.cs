@@ -24,11 +24,13 @@ public class ModuleTests
 	[Fact]
 	public void Kundensuche_GivesTheNames_OrWhyNot()
 	{
+		const string RECHT = "grant de.belnera.MFMobil.permission.KUNDENSUCHE";
 		Device d = new Device();
-		Assert.Contains("rows: 1\n_kndnamen=; _error=Datei Kunden.xml nicht auf dem Server", d.Run("query de.belnera.MFMobil.Kundensuche 0711 123"));
+		Assert.Contains("> query de.belnera.MFMobil.Kundensuche 0711 123\nerror: Permission Denial", d.Run("query de.belnera.MFMobil.Kundensuche 0711 123"));
+		Assert.Contains("rows: 1\n_kndnamen=; _error=Datei Kunden.xml nicht auf dem Server", d.Run(RECHT, "query de.belnera.MFMobil.Kundensuche 0711 123"));
 		d.Server("Kunden.xml", KUNDEN);
-		Assert.Contains("rows: 1\n_kndnamen=Müller GmbH, Schmidt; _error=\n", d.Run("query de.belnera.MFMobil.Kundensuche 0711 123"));
-		Assert.Contains("rows: 1\n_kndnamen=; _error=\n", d.Run("query de.belnera.MFMobil.Kundensuche 0000"));
+		Assert.Contains("rows: 1\n_kndnamen=Müller GmbH, Schmidt; _error=\n", d.Run(RECHT, "query de.belnera.MFMobil.Kundensuche 0711 123"));
+		Assert.Contains("rows: 1\n_kndnamen=; _error=\n", d.Run(RECHT, "query de.belnera.MFMobil.Kundensuche 0000"));
 	}
 
 	[Fact]

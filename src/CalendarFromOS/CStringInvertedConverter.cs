@@ -27,6 +27,7 @@ namespace MFMobil.Droid.CalendarFromOS
 
         public bool GetCalendars(List<CBaseCalendar> Result, out string Fehlermeldung)
         {
+            Android.Database.ICursor Cursor = null;
             try
             {
                 string[] Projection ={ Android.Provider.CalendarContract.Calendars.InterfaceConsts.Id,
@@ -35,7 +36,7 @@ namespace MFMobil.Droid.CalendarFromOS
 
                 // The query returns Id, display name and account name for every calendar on the
                 // device; the cursor is walked by count.
-                Android.Database.ICursor Cursor = PlattformSpecific.Android.CGlobalContextVerwaltung_Android.GetLastContext().ContentResolver.Query(Android.Provider.CalendarContract.Calendars.ContentUri, Projection, null, null, null);
+                Cursor = PlattformSpecific.Android.CGlobalContextVerwaltung_Android.GetLastContext().ContentResolver.Query(Android.Provider.CalendarContract.Calendars.ContentUri, Projection, null, null, null);
                 if (Cursor == null)
                 {
                     Fehlermeldung = "ContentResolver: Keine Kalender gefunden";
@@ -62,6 +63,10 @@ namespace MFMobil.Droid.CalendarFromOS
             catch (Exception Ex)
             {
                 Fehlermeldung = Ex.Message;
+            }
+            finally
+            {
+                Cursor?.Close();
             }
 
             return false;
@@ -179,6 +184,7 @@ namespace MFMobil.Droid.CalendarFromOS
                 int nowMINutes = DBCursor.GetInt(DBCursor.GetColumnIndex("minutes"));
                 calItem.m_AlarmeInSekunden.Add((double)nowMINutes * 60d);
             }
+            DBCursor.Close();
         }
 
         static System.DateTime epoch = new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
@@ -209,13 +215,14 @@ namespace MFMobil.Droid.CalendarFromOS
 
         bool GetCalendarItems_H(List<CGoogleCalendar> Calender, T_Datum DatumStart, T_Datum DatumEnde, List<CBaseCalendarItem> Result, out string Fehlermeldung)
         {
+            Android.Database.ICursor eventCursor = null;
             try
             {
                 string[] eventProjection =
                 {
                     Android.Provider.CalendarContract.Instances.Begin,
                     Android.Provider.CalendarContract.Instances.End,
-                    Android.Provider.CalendarContract.Events.InterfaceConsts.Id,
+                    Android.Provider.CalendarContract.Instances.EventId,
                     Android.Provider.CalendarContract.Events.InterfaceConsts.CalendarId,
                     Android.Provider.CalendarContract.Events.InterfaceConsts.Title,
                     Android.Provider.CalendarContract.Events.InterfaceConsts.Description,
@@ -236,7 +243,7 @@ namespace MFMobil.Droid.CalendarFromOS
                 // Achtung, allDay-Termine im OS beziehen sich auf 00:00 Uhr im Bezug auf die GMT-Zone zu der der Kalender gehört,
                 // was uns aber erstmal schnurzpiep ist. Die Twickerei später in der For-Schleife hat mit diesem 
                 // Problem nichts zu tun...
-                Android.Database.ICursor eventCursor = Android.Provider.CalendarContract.Instances.Query(CurrentContext.ContentResolver, eventProjection, Startzeit, Endezeit);
+                eventCursor = Android.Provider.CalendarContract.Instances.Query(CurrentContext.ContentResolver, eventProjection, Startzeit, Endezeit);
 
                 if (eventCursor == null)
                 {
@@ -256,7 +263,7 @@ namespace MFMobil.Droid.CalendarFromOS
                     if (HasIDChoosen(Calender, nowCalID))
                     {
                         calItem.m_FromCalendar = nowCalID;
-                        calItem.m_CalendarItemIdentifier = eventCursor.GetInt(eventCursor.GetColumnIndex(Android.Provider.CalendarContract.Events.InterfaceConsts.Id));
+                        calItem.m_CalendarItemIdentifier = eventCursor.GetInt(eventCursor.GetColumnIndex(Android.Provider.CalendarContract.Instances.EventId));
                         calItem.m_Title = eventCursor.GetString(eventCursor.GetColumnIndex(Android.Provider.CalendarContract.Events.InterfaceConsts.Title));
                         calItem.m_Notiz = eventCursor.GetString(eventCursor.GetColumnIndex(Android.Provider.CalendarContract.Events.InterfaceConsts.Description));
                         calItem.m_Ort = eventCursor.GetString(eventCursor.GetColumnIndex(Android.Provider.CalendarContract.Events.InterfaceConsts.EventLocation));
@@ -298,6 +305,10 @@ namespace MFMobil.Droid.CalendarFromOS
             catch (Exception Ex)
             {
                 Fehlermeldung = Ex.Message;
+            }
+            finally
+            {
+                eventCursor?.Close();
             }
 
             return false;

@@ -99,21 +99,26 @@ namespace MFMobil.Droid.Jobs
 			// job only covers the future ones.
 			await ErinnereAnwender(Array);
 
-			CJob_ErinnereAnwender.UpdateJob(ErinnerungenInZukunft, BestZeitstempel, CJobSchedulerHelper.GetJobScheduler(context), context);
+			await CJob_ErinnereAnwender.UpdateJob(ErinnerungenInZukunft, BestZeitstempel, CJobSchedulerHelper.GetJobScheduler(context), context);
 		}
 
 		/// <summary>
 		/// The work runs on a pool thread so that the job callback returns at once;
-		/// OnAktualisierungFinished is only called after UpdateNow has completed.
+		/// OnAktualisierungFinished is only called after UpdateNow has completed or failed.
 		/// </summary>
 		protected override void StarteBkHintergrundAktualisierung(Android.App.Job.JobParameters jobParam)
 		{
 			Task.Run(
 				async () =>
 				{
-					await UpdateNow(this);
-
-					OnAktualisierungFinished(jobParam);
+					try
+					{
+						await UpdateNow(this);
+					}
+					finally
+					{
+						OnAktualisierungFinished(jobParam);
+					}
 				});
 		}
 
@@ -140,6 +145,9 @@ namespace MFMobil.Droid.Jobs
 			foreach (CErinnerungsItem Eintrag in NeueErinnerungenArray.GetList())
 			{
 				bool IstFeiertagEintag = Eintrag.m_XmlTempIstFeiertagEintrag.Value;
+				// Each notification gets a new ID, so several reminders from one run do not
+				// replace each other; as request code it gives each its own pending intent.
+				int NextID = Component.GetNextNotificationID();
 				// Anniversary entries get a silent notification; appointments get sound, vibration
 				// and light.
 				Notification.Builder builder = IstFeiertagEintag ? NotificationHelper.CreateSilentNotification(context) : NotificationHelper.CreateNotificationBuilderWithSoundVibrationAndLight(context);
@@ -164,7 +172,7 @@ namespace MFMobil.Droid.Jobs
 					CStartApplicationWithData_ErinnerungAusschalten AppWithData = new CStartApplicationWithData_ErinnerungAusschalten(Eintrag);
 					AppWithData.SaveTo(LaunchIntent);
 
-					PendingIntent pendingLaunchIntent = PendingIntentHelper.CreatePendingIntent(context, 0, LaunchIntent, PendingIntentFlags.Immutable | PendingIntentFlags.OneShot);
+					PendingIntent pendingLaunchIntent = PendingIntentHelper.CreatePendingIntent(context, NextID, LaunchIntent, PendingIntentFlags.Immutable | PendingIntentFlags.OneShot);
 
 					// Tapping on the notification should lead to App-page-side
 					if (builder != null)
@@ -178,10 +186,6 @@ namespace MFMobil.Droid.Jobs
 
 				if (builder != null)
 				{
-					// Each notification gets a new ID, so several reminders from one run do not
-					// replace each other.
-					int NextID = Component.GetNextNotificationID();
-
 					NotificationHelper.Notify(context, builder, NextID);
 				}
 			}

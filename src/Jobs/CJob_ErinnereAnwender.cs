@@ -24,7 +24,7 @@ namespace MFMobil.Droid.Jobs
         /// Auch auf dem Main-Thread ausgeführt, da in der Methoden auf ein Document zugegriffen wird
         /// </summary>
         /// <param name="context"></param>
-        public async static void UpdateJob(CErinnerungsItemArray ErinnerungsArray, DateTime? Erinnerungszeit, JobScheduler jobScheduler, Context context)
+        public async static System.Threading.Tasks.Task UpdateJob(CErinnerungsItemArray ErinnerungsArray, DateTime? Erinnerungszeit, JobScheduler jobScheduler, Context context)
         {
             // A missing time or an empty list cancels any pending reminder job, so no stale
             // wake-up remains.

@@ -10,8 +10,10 @@ using MFMobil.Anrufmonitor.Base;
 using MFMobil.Kunden.Base;
 using PlattformSpecific.Android;
 
+[assembly: Permission(Name = "de.belnera.MFMobil.permission.KUNDENSUCHE", ProtectionLevel = Android.Content.PM.Protection.Signature)]
+
 namespace MFMobil.Droid.Kundensuche {
-	[Android.Content.ContentProvider(new string[] { "de.belnera.MFMobil.Kundensuche" }, Exported = true)]
+	[Android.Content.ContentProvider(new string[] { "de.belnera.MFMobil.Kundensuche" }, Exported = true, ReadPermission = "de.belnera.MFMobil.permission.KUNDENSUCHE")]
 	public class KundensucheContentProvider : ContentProvider {
 		private static string[] COLUMNS = new string[] { "_error", "_kndnamen" };
 		public override int Delete(Android.Net.Uri uri, string selection, string[] selectionArgs) {
