@@ -136,14 +136,14 @@ namespace MFMobil.Droid.CalendarFromOS
         public bool GetCalendarItems(List<CBaseCalendar> ChoosenCalender, T_Datum DatumStart, T_Datum DatumEnde, List<CBaseCalendarItem> Result, out string Fehlermeldung)
         {
             // hoffentlich wird hier nicht gecastet, denkt der Compiler evtl. nur falsch
-            List<CGoogleCalendar> Test = new List<CGoogleCalendar>();
+            List<CGoogleCalendar> GoogleCalendars = new List<CGoogleCalendar>();
             // Only items of type CGoogleCalendar are used; items of other calendar types are
             // skipped without notice.
             foreach (var Item in ChoosenCalender)
                 if (Item is CGoogleCalendar)
-                    Test.Add(Item as CGoogleCalendar);
+                    GoogleCalendars.Add(Item as CGoogleCalendar);
 
-            if (!GetCalendarItems_H(Test, DatumStart, DatumEnde, Result, out Fehlermeldung))
+            if (!GetCalendarItems_H(GoogleCalendars, DatumStart, DatumEnde, Result, out Fehlermeldung))
                 return false;
 
             Fehlermeldung = "";
@@ -181,8 +181,8 @@ namespace MFMobil.Droid.CalendarFromOS
             for (int iPos = 0; iPos < NumberOfItems; iPos++)
             {
                 DBCursor.MoveToNext();
-                int nowMINutes = DBCursor.GetInt(DBCursor.GetColumnIndex("minutes"));
-                calItem.m_AlarmeInSekunden.Add((double)nowMINutes * 60d);
+                int Minuten = DBCursor.GetInt(DBCursor.GetColumnIndex("minutes"));
+                calItem.m_AlarmeInSekunden.Add(Minuten * 60d);
             }
             DBCursor.Close();
         }
@@ -325,9 +325,9 @@ namespace MFMobil.Droid.CalendarFromOS
             {
                 // Any failure to start the calendar app, for example when no app handles the
                 // intent, is ignored.
-                Android.Content.Intent Leistung = new Android.Content.Intent(Android.Content.Intent.ActionView, Android.Net.Uri.Parse("content://com.android.calendar/time/"));
+                Android.Content.Intent KalenderIntent = new Android.Content.Intent(Android.Content.Intent.ActionView, Android.Net.Uri.Parse("content://com.android.calendar/time/"));
                 var CurrentActivity = PlattformSpecific.Android.CGlobalContextVerwaltung_Android.GetLastContext();
-                CurrentActivity?.StartActivity(Leistung);
+                CurrentActivity?.StartActivity(KalenderIntent);
             }
             catch (Exception)
             {

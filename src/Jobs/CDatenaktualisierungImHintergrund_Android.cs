@@ -15,7 +15,6 @@ using MFXGlobal.DocView;
 using MFMobil.SpecialFeatures;
 
 using MFMobileBase.Android;
-using Jobscheduler = Android.App.Job.JobService;
 using Android.App.Job;
 
 namespace MFMobil.Droid.Jobs

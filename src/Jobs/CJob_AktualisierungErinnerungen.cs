@@ -21,14 +21,14 @@ namespace MFMobil.Droid.Jobs
             int CycleInMillis = AktualisierungErinnerungenService.SekundenPeriodischeAktualisierung * 1000;
             // JOB_ID 2 identifies this job, so scheduling it again replaces the existing periodic
             // job instead of adding a second one.
-            JobInfo.Builder fh = new JobInfo.Builder(JOB_ID, new Android.Content.ComponentName(context, Java.Lang.Class.FromType(typeof(AktualisierungErinnerungenService))));
+            JobInfo.Builder Builder = new JobInfo.Builder(JOB_ID, new Android.Content.ComponentName(context, Java.Lang.Class.FromType(typeof(AktualisierungErinnerungenService))));
             // Mit diesem Modus wird der Job periodisch ausgef.
-            fh.SetPeriodic(CycleInMillis);
+            Builder.SetPeriodic(CycleInMillis);
 
             // Eintrag bleibt nach Systemneustart erhalten.
-            fh.SetPersisted(true);
+            Builder.SetPersisted(true);
 
-            JobInfo jobInfo = fh.Build();
+            JobInfo jobInfo = Builder.Build();
             // A failed or throwing Schedule call is only asserted or ignored; the caller is never
             // told.
             try

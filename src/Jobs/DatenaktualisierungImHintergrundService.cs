@@ -53,8 +53,8 @@ namespace MFMobil.Droid.Jobs
         {
             // If StartNow does not set up background work, the job has to be finished here;
             // otherwise the running task is expected to finish it.
-            CDatenaktualisierungImHintergrund_MFMobilBase_Android Bla = CreateAktualisierungImHintergrundTask(jobParam);
-            bool SetupImHintergrund = Bla.StartNow();
+            CDatenaktualisierungImHintergrund_MFMobilBase_Android Aktualisierung = CreateAktualisierungImHintergrundTask(jobParam);
+            bool SetupImHintergrund = Aktualisierung.StartNow();
             if (!SetupImHintergrund)
             {
                 // so auch Anfahrt Job1 wieder frei für die nächste

@@ -21,9 +21,9 @@ namespace MFMobil.Droid.Widgets.Anruflisten {
 			return CInfoUeberDatenstand.Current.m_PropAnrufeBuero;
 		}
 		protected override void AddWidgetListViewItemArray(List<WidgetListViewItem> Result) {
-			CAnruflisteDoc _CAnruflisteDoc = new CAnruflisteDoc();
-			_CAnruflisteDoc.OnOpenDocument().Wait();
-			List<WidgetListViewItem> TextListe = GetListWidgetText_JungAlt<XmlElementAnrufItem>(_CAnruflisteDoc.m_Anrufe.GetList());
+			CAnruflisteDoc AnruflisteDoc = new CAnruflisteDoc();
+			AnruflisteDoc.OnOpenDocument().Wait();
+			List<WidgetListViewItem> TextListe = GetListWidgetText_JungAlt<XmlElementAnrufItem>(AnruflisteDoc.m_Anrufe.GetList());
 			if (TextListe != null) {
 				Result.AddRange(TextListe);
 			}

@@ -21,9 +21,9 @@ namespace MFMobil.Droid.Widgets.InterneMail {
 			return CInfoUeberDatenstand.Current.m_PropInterneMail;
 		}
 		protected override void AddWidgetListViewItemArray(List<WidgetListViewItem> Result) {
-			CInterneMailDoc _CInterneMailDoc = new CInterneMailDoc();
-			_CInterneMailDoc.OnOpenDocument().Wait();
-			List<WidgetListViewItem> TextListe = GetListWidgetText_JungAlt<XmlElementInterneMailItem>(_CInterneMailDoc.m_InterneMails.GetList());
+			CInterneMailDoc InterneMailDoc = new CInterneMailDoc();
+			InterneMailDoc.OnOpenDocument().Wait();
+			List<WidgetListViewItem> TextListe = GetListWidgetText_JungAlt<XmlElementInterneMailItem>(InterneMailDoc.m_InterneMails.GetList());
 			if (TextListe != null) {
 				Result.AddRange(TextListe);
 			}
