@@ -16,7 +16,7 @@ namespace MFMobil.Droid
 
 				PlattformSpecific.Android.Component.Initialize(new CFileContentProvider(), new PlattformSpecific.Android.NotificationImpl.PlatformOptions()
 				{
-					SmallIconDrawable = 2131165544,
+					SmallIconDrawable = Resource.Drawable.MFEinsatzPlanung32x32,
 				});
 				MFMobil.SpecialFeatures.CSpecialFeatures.Init(new SpecialFeatures.CSpecialFeatures_Android());
 

@@ -49,7 +49,7 @@ namespace MFMobil.Droid
 			try
 			{
 				var js = PlattformSpecific.Android.Jobs.CJobSchedulerHelper.GetJobScheduler(PlattformSpecific.Android.CGlobalContextVerwaltung_Android.GetLastContext());
-				JobInfo ji = js.GetPendingJob(3);
+				JobInfo ji = js.GetPendingJob(Jobs.CJob_ErinnereAnwender.JOB_ID);
 				if( ji == null )
 				{
 					str.Spans.Add(new Xamarin.Forms.Span
@@ -60,7 +60,6 @@ namespace MFMobil.Droid
 				else
 				{
 					double AddStunden = (double)ji.MaxExecutionDelayMillis / (60 * 60 * 1000);
-					int stunden = (int)AddStunden;
 					DateTime StartZeit = DateTime.Now;
 					StartZeit = StartZeit.AddHours(AddStunden);
 					str.Spans.Add(new Xamarin.Forms.Span

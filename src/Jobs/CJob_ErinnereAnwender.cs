@@ -18,7 +18,7 @@ namespace MFMobil.Droid.Jobs
 {
     public static class CJob_ErinnereAnwender
     {
-        private const int JOB_ID = 3;
+        internal const int JOB_ID = 3;
 
         /// <summary>
         /// Auch auf dem Main-Thread ausgeführt, da in der Methoden auf ein Document zugegriffen wird

@@ -76,7 +76,7 @@ namespace MFMobil.Droid.SpecialFeatures {
 			Content.Context context = CGlobalContextVerwaltung_Android.GetLastContext();
 			global::Android.App.Notification.Builder builder = NotificationHelper.CreateNotificationBuilderWithSoundVibrationAndLight(context);
 			if (builder != null) {
-				builder.SetSmallIcon(2131165544);
+				builder.SetSmallIcon(Resource.Drawable.MFEinsatzPlanung32x32);
 				builder.SetContentTitle(Title);
 				builder.SetContentText(ContentText);
 				builder.SetAutoCancel(true);
